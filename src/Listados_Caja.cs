@@ -923,9 +923,7 @@ namespace Listados_Caja_Ventas_Tpv
                     {
                         DataRow nRow = filterresult[0];
                         nRow["importe4"] = Operators.AddObject(Interaction.IIf(Information.IsDBNull(nRow["importe4"]), 0, nRow["importe4"]), tReader["TOTALBRUTO"]);
-                        // The heading stored in grupo4 for order rows is the text shown, and it is
-                        // copied as is.
-                        nRow["grupo4"] = "Entradas Efectivo";
+                        nRow["grupo4"] = "Salida Efectivo";
                     }
                     else
                     {
@@ -940,7 +938,7 @@ namespace Listados_Caja_Ventas_Tpv
                         else
                             nRow["grupo"] = tReader["N2"];
                         nRow["importe4"] = tReader["TOTALBRUTO"];
-                        nRow["grupo4"] = "Entradas Efectivo";
+                        nRow["grupo4"] = "Salida Efectivo";
                         dSTARTotal.Rows.Add(nRow);
                     }
                 }

@@ -1,0 +1,7 @@
+-- One family F1 with one article A1, on every level that the sales queries join.
+INSERT INTO FAMILIAS VALUES ('F1', 'F1', 1, 0, 0);
+INSERT INTO N1 VALUES ('N1A');
+INSERT INTO N2 VALUES ('F1', 'N1A');
+INSERT INTO N3 VALUES ('N3A', 'F1');
+INSERT INTO ARTICULOS VALUES ('A1');
+INSERT INTO ARTICULOSFAMILIAS VALUES ('A1', 'F1', 'N3A', 0);

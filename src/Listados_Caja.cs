@@ -298,7 +298,7 @@ namespace Listados_Caja_Ventas_Tpv
                 // ObtenerFormaPago returns the key used as articulo, and through ref it fills
                 // descripcion, the label for a new row. descripcion starts empty for each payment,
                 // so a method with no description gets a blank label.
-                string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(tReader["CODIGOPERACION"]), ref descripcion);
+                string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
                 DataRow[] filterresult = dSTARTotal.Select("articulo='" + formademe + "'");
                 if (filterresult.Count() == 1)
                 {
@@ -391,7 +391,7 @@ namespace Listados_Caja_Ventas_Tpv
                 string descripcion = "";
                 long codcaja = Conversions.ToLong(tReader["IDCAJA"]);
                 long ctimestamp = Conversions.ToLong(tReader["CTIMESTAMP"]);
-                string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(tReader["CODIGOPERACION"]), ref descripcion);
+                string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
                 DataRow[] filterresult = dSTARTotal.Select("articulo='" + formademe + "'");
                 if (filterresult.Count() == 1)
                 {
@@ -521,7 +521,7 @@ namespace Listados_Caja_Ventas_Tpv
                     // CODIGOPERACION is kept as an object and converted to string only for the
                     // lookup. A NULL code reaches ObtenerFormaPago as an empty string.
                     object codigoperacion = tReader["CODIGOPERACION"];
-                    string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(codigoperacion), ref descripcion);
+                    string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(codigoperacion), "", codigoperacion)), ref descripcion);
                     DataRow[] filterresult = dSTARTotal.Select("articulo='" + formademe + "'");
                     if (filterresult.Count() == 1)
                     {

@@ -11,19 +11,22 @@ namespace Listados_Caja_Ventas_Tpv.Tests
         [Fact]
         public void ListadoDiarioDeTodasLasCajasConImpuestos()
         {
-            using (BaseDePrueba datos = new BaseDePrueba(BaseDePrueba.Familias, BaseDePrueba.Datos))
+            using (BaseDePrueba datos = new BaseDePrueba(BaseDePrueba.Familias, BaseDePrueba.Datos,
+                "INSERT INTO PAGOSVENTA VALUES ('T', 2, 2, 100, NULL, 5); INSERT INTO PAGOSDEVOLUCION VALUES ('R', 1, 1, 100, NULL, -2);"))
             {
                 datos.Informe();
 
                 // Key 21, the tax of both sales (10.5 + 10.5): sales 60.5 + 60.5 less the credit
                 // note 24.2; the invoiced sale; the cash-in sale; the cash-out return. Key -10.5:
                 // the return. Cash 01 (the method before its redefinition): 72.6 - 60.5 paid back.
-                // Card TJ of till 2 has no method row: its code and a blank label.
+                // Card TJ of till 2 has no method row: its code and a blank label. Payments with no
+                // operation code, 5 of a sale and -2 of a return, share a row with a blank key.
                 Assert.Equal(new[]
                 {
                     "ARTICULO=21 GRUPO=F1 IMPORTE=96.8 IMPORTE2=60.5 IMPORTE3=60.5 IMPORTE4=-60.5 GRUPO2=Subtotal Facturas GRUPO3=Entradas Efectivo GRUPO4=Salida Efectivo",
                     "ARTICULO=-10.5 GRUPO=F1 IMPORTE=-60.5 IMPORTE2=0 IMPORTE3=0 IMPORTE4=0",
                     "ARTICULO=01 GRUPO=EFECTIVO IMPORTE=0 IMPORTE2=12.1 IMPORTE3=0 IMPORTE4=0 GRUPO2=Subtotal Facturas",
+                    "ARTICULO= GRUPO= IMPORTE=0 IMPORTE2=3 IMPORTE3=0 IMPORTE4=0 GRUPO2=Subtotal Facturas",
                     "ARTICULO=TJ GRUPO= IMPORTE=0 IMPORTE2=60.5 IMPORTE3=0 IMPORTE4=0 GRUPO2=Subtotal Facturas",
                 }, datos.Filas(BaseDePrueba.Listado));
                 Assert.Equal(new[] { "CODCAJA=TODAS FECHA=  FECHAINICIAL=2026-12-14 00:00:00 FECHAFINAL=2026-12-14 00:00:00" },
@@ -89,18 +92,20 @@ namespace Listados_Caja_Ventas_Tpv.Tests
         [Fact]
         public void ConEncargos()
         {
-            using (BaseDePrueba datos = new BaseDePrueba(BaseDePrueba.Familias, BaseDePrueba.Datos))
+            using (BaseDePrueba datos = new BaseDePrueba(BaseDePrueba.Familias, BaseDePrueba.Datos, "INSERT INTO PAGOSENCARGO VALUES (1, 1, 100, NULL, 5);"))
             {
                 datos.Informe(l => l.incluirEncargos = true);
 
                 // The invoiced cash-out order of 30.25, paid in cash, adds to the day without
                 // orders: sales, invoices, cash 01 and the cash-out column, still headed as such.
+                // A payment of 5 with no operation code gets a row of its own, with a blank key.
                 Assert.Equal(new[]
                 {
                     "ARTICULO=21 GRUPO=F1 IMPORTE=127.05 IMPORTE2=90.75 IMPORTE3=60.5 IMPORTE4=-30.25 GRUPO2=Subtotal Facturas GRUPO3=Entradas Efectivo GRUPO4=Salida Efectivo",
                     "ARTICULO=-10.5 GRUPO=F1 IMPORTE=-60.5 IMPORTE2=0 IMPORTE3=0 IMPORTE4=0",
                     "ARTICULO=01 GRUPO=EFECTIVO IMPORTE=0 IMPORTE2=42.35 IMPORTE3=0 IMPORTE4=0 GRUPO2=Subtotal Facturas",
                     "ARTICULO=TJ GRUPO= IMPORTE=0 IMPORTE2=60.5 IMPORTE3=0 IMPORTE4=0 GRUPO2=Subtotal Facturas",
+                    "ARTICULO= GRUPO= IMPORTE=0 IMPORTE2=5 IMPORTE3=0 IMPORTE4=0 GRUPO2=Subtotal Facturas",
                 }, datos.Filas(BaseDePrueba.Listado));
                 Assert.Equal(new[] { "CUOTA=66.55 TOTALCAJA=90.95" }, datos.Filas("SELECT CUOTA, TOTALCAJA FROM TEMP_RESULTADO WHERE CUOTA IS NOT NULL"));
             }

@@ -1121,11 +1121,11 @@ namespace Listados_Caja_Ventas_Tpv
             // The till selection text sqlcaja is checked for markers. "[TODAS]", a bracket or "*"
             // adds a DTOPP row saying every till is included.
             bool todasCajas = sqlcaja.Contains("[TODAS]") | sqlcaja.Contains("[");
-            if (todasCajas | sqlcaja.Contains("]") | Operators.CompareString(sqlcaja, "*", false) == 0) conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (DTOPP) VALUES ('TODAS')");
-            // This check runs separately from the one above, so a matching selection can add a
-            // second DTOPP row.
+            if (todasCajas) conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (DTOPP) VALUES ('TODAS')");
+            // The other markers, "]" and "*", add it here, only when the check above did not, so
+            // the row is written once.
             bool variasCajas = sqlcaja.Contains("[TODAS]") | sqlcaja.Contains("]");
-            if (variasCajas | Operators.CompareString(sqlcaja, "*", false) == 0)
+            if (!todasCajas & (variasCajas | Operators.CompareString(sqlcaja, "*", false) == 0))
             {
                 conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (DTOPP) VALUES ('TODAS')");
             }

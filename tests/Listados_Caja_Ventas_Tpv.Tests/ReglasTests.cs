@@ -29,12 +29,12 @@ namespace Listados_Caja_Ventas_Tpv.Tests
                 datos.Informe(l => { l.StartDay = l.EndDay = new System.DateTime(2026, 12, 16); l.incluirEncargos = true; });
 
                 Assert.Empty(datos.Filas(BaseDePrueba.Listado));
-                Assert.Equal(new[] { "DTOPP=TODAS", "DTOPP=TODAS" }, datos.Filas(BaseDePrueba.Resultado));
+                Assert.Equal(new[] { "DTOPP=TODAS" }, datos.Filas(BaseDePrueba.Resultado));
             }
         }
 
         [Theory]
-        [InlineData("*", "DTOPP=TODAS|DTOPP=TODAS|DTOPP=(*)GENERAL POR IVAS", "TEXTOGRUPO2=Subtotal Facturas TEXTOGRUPO3=Entradas Efectivo TEXTOGRUPO4=Salida Efectivo")]
+        [InlineData("*", "DTOPP=TODAS|DTOPP=(*)GENERAL POR IVAS", "TEXTOGRUPO2=Subtotal Facturas TEXTOGRUPO3=Entradas Efectivo TEXTOGRUPO4=Salida Efectivo")]
         [InlineData("1", "", "TEXTOGRUPO2=Subtotal Facturas")]
         [InlineData("-3", "", "")]
         public void LaSeleccionDeCajasDecideEtiquetasYSubtitulos(string sqlcaja, string etiquetas, string subtitulos)

@@ -37,7 +37,7 @@ namespace Listados_Caja_Ventas_Tpv.Tests
                 {
                     "DESCUENTOS=60.5 TOTALCAJA=60.7", "INTERES=3 TOTALCAJA=60.7", "CASCARILLA=12.1 TOTALCAJA=60.7",
                     "NETO=40 TOTALCAJA=60.7", "TOTAL=100 TOTALCAJA=60.7", "TOTALBRUTO=70 TOTALCAJA=60.7",
-                    "CUOTA=36.3 TOTALCAJA=60.7", "TIPOIVA=30 TOTALCAJA=60.7", "DTOPP=TODAS", "DTOPP=TODAS",
+                    "CUOTA=36.3 TOTALCAJA=60.7", "TIPOIVA=30 TOTALCAJA=60.7", "DTOPP=TODAS",
                 }, datos.Filas(BaseDePrueba.Resultado));
             }
         }

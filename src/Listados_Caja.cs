@@ -21,12 +21,12 @@ namespace Listados_Caja_Ventas_Tpv
         /// </summary>
         public void CrearListadoCajaDiariaGeneralxEmpleados()
         {
-            double iva1 = 0;
-            double iva2 = 0;
-            double iva3 = 0;
-            double iva4 = 0;
-            double entradaefectivo = 0;
             double salidaefectivo = 0;
+            double descuentos = 0;
+            double intereses = 0;
+            double entradaefectivo = 0;
+            double aperturacaja = 0;
+            double cierrecaja = 0;
             double entregacliente = 0;
             double vueltacliente = 0;
             // The employee code is pasted inside quoted SQL literals in every filter below, so
@@ -618,11 +618,11 @@ namespace Listados_Caja_Ventas_Tpv
                 }
             }
 
-            // iva2 and iva3 take the discount and interest totals from the helper functions.
+            // descuentos and intereses take their totals from the helper functions.
             // codCaja is passed as text, so "all tills" arrives as "-1". The raw sqlGrupo is
             // passed, not the escaped copy.
-            iva2 = FuncionesListados.ObtenerDescuentos(conexion, StartDay, EndDay, Conversions.ToString(codCaja), sqlGrupo);
-            iva3 = FuncionesListados.ObtenerIntereses(conexion, StartDay, EndDay, Conversions.ToString(codCaja), sqlGrupo);
+            descuentos = FuncionesListados.ObtenerDescuentos(conexion, StartDay, EndDay, Conversions.ToString(codCaja), sqlGrupo);
+            intereses = FuncionesListados.ObtenerIntereses(conexion, StartDay, EndDay, Conversions.ToString(codCaja), sqlGrupo);
 
             // entradas de efectivo
             sql = "SELECT FAMILIAS.INTERNET, SUM(LINEASVENTA.TOTAL) AS TOTALBRUTO, MAX(LINEASVENTA.IVA) AS IVA, FAMILIAS.N2 FROM LINEASVENTA LINEASVENTA INNER JOIN VENTA VENTA ON LINEASVENTA.NUMSERIE = VENTA.NUMSERIE AND LINEASVENTA.NUMFACTURA = VENTA.NUMFACTURA INNER JOIN ARTICULOSFAMILIAS ARTICULOSFAMILIAS ON LINEASVENTA.CODARTICULO = ARTICULOSFAMILIAS.CODARTICULO INNER JOIN FAMILIAS FAMILIAS ON ARTICULOSFAMILIAS.N2 = FAMILIAS.N2 WHERE VENTA.FECHA >= CONVERT(DATETIME,'" + Strings.Format(StartDay, formatoFechaBD) + "',103) AND VENTA.FECHA <= CONVERT(DATETIME,'" + Strings.Format(EndDay, formatoFechaBD) + "',103) AND VENTA.TIPO = 'E'";
@@ -989,7 +989,7 @@ namespace Listados_Caja_Ventas_Tpv
             tReader = conexion.ConsultaBD_DataTableReader(sql);
             if (tReader.Read())
             {
-                iva4 = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
+                entradaefectivo = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
             }
             sql = "SELECT SUM(SALIDADEEFECTIVO.TOTALFACTURA) AS TOTAL FROM SALIDADEEFECTIVO SALIDADEEFECTIVO WHERE FECHA >= CONVERT(DATETIME, '" + Strings.Format(StartDay, formatoFechaBD) + "', 103) AND FECHA <= CONVERT(DATETIME, '" + Strings.Format(EndDay, formatoFechaBD) + "', 103)";
             if (codCaja > -1)
@@ -1003,7 +1003,7 @@ namespace Listados_Caja_Ventas_Tpv
             tReader = conexion.ConsultaBD_DataTableReader(sql);
             if (tReader.Read())
             {
-                iva1 = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
+                salidaefectivo = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
             }
 
             // apertura y cierre cuando el listado es de un solo dia
@@ -1021,9 +1021,9 @@ namespace Listados_Caja_Ventas_Tpv
                 tReader = conexion.ConsultaBD_DataTableReader(sql);
                 if (tReader.Read())
                 {
-                    // salidaefectivo holds the closing amount (CIERRECAJA) and entradaefectivo the
-                    // opening amount (APERTURACAJA). Both match the day by exact date equality.
-                    salidaefectivo = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
+                    // The closing and the opening amounts both match the day by exact date
+                    // equality.
+                    cierrecaja = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
                 }
                 sql = "SELECT SUM(APERTURACAJA.IMPORTE) AS TOTAL FROM APERTURACAJA APERTURACAJA WHERE APERTURACAJA.FECHA = CONVERT(DATETIME, '" + Strings.Format(StartDay, formatoFechaBD) + "', 103)";
                 if (codCaja > -1)
@@ -1037,7 +1037,7 @@ namespace Listados_Caja_Ventas_Tpv
                 tReader = conexion.ConsultaBD_DataTableReader(sql);
                 if (tReader.Read())
                 {
-                    entradaefectivo = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
+                    aperturacaja = Conversions.ToDouble(Interaction.IIf(Information.IsDBNull(tReader["TOTAL"]), 0, tReader["TOTAL"]));
                 }
             }
 
@@ -1049,25 +1049,25 @@ namespace Listados_Caja_Ventas_Tpv
             // Till total = cash-in + opening - closing + customer payments - change - cash-out.
             // Then discounts and interest are taken off. Example: 100 + 50 - 30 + 1250 - 20 - 40 =
             // 1310, then 1310 - 10 - 5 = 1295.
-            total = iva4 + entradaefectivo - salidaefectivo + entregacliente - vueltacliente - iva1;
-            total = total - iva2 - iva3;
+            total = entradaefectivo + aperturacaja - cierrecaja + entregacliente - vueltacliente - salidaefectivo;
+            total = total - descuentos - intereses;
             // Each figure is written only when it is above 0, and each INSERT makes a separate
             // TEMP_RESULTADO row that has only that one column set. A zero or negative figure
             // leaves no row.
-            if (iva2 > 0)
+            if (descuentos > 0)
             {
                 Utilidades.ConexionBD cnaa = conexionTemporal;
                 string cnbb = "INSERT INTO TEMP_RESULTADO (DESCUENTOS) VALUES (";
                 // Conversions.ToString follows the current culture. A comma decimal separator is
                 // swapped for a dot so the number works as a SQL literal: 12,5 becomes 12.5.
-                string cncc = Strings.Replace(Conversions.ToString(iva2), ",", ".", 1, -1, CompareMethod.Binary);
+                string cncc = Strings.Replace(Conversions.ToString(descuentos), ",", ".", 1, -1, CompareMethod.Binary);
                 int cnii = cnaa.GrabacionBD(cnbb + cncc + ")");
             }
-            if (iva3 > 0)
+            if (intereses > 0)
             {
                 Utilidades.ConexionBD cnjj = conexionTemporal;
                 string cnkk = "INSERT INTO TEMP_RESULTADO (INTERES) VALUES (";
-                int cnqq = cnjj.GrabacionBD(cnkk + Strings.Replace(Conversions.ToString(iva3), ",", ".", 1, -1, CompareMethod.Binary) + ")");
+                int cnqq = cnjj.GrabacionBD(cnkk + Strings.Replace(Conversions.ToString(intereses), ",", ".", 1, -1, CompareMethod.Binary) + ")");
             }
             if (vueltacliente > 0)
             {
@@ -1076,24 +1076,24 @@ namespace Listados_Caja_Ventas_Tpv
                 string codpu = Strings.Replace(Conversions.ToString(vueltacliente), ",", ".", 1, -1, CompareMethod.Binary);
                 int codw = cov.GrabacionBD(cos + codpu + ")");
             }
-            if (iva1 > 0)
+            if (salidaefectivo > 0)
             {
                 Utilidades.ConexionBD cnrr = conexionTemporal;
                 string cnss = "INSERT INTO TEMP_RESULTADO (NETO) VALUES (";
-                string cnvv = Strings.Replace(Conversions.ToString(iva1), ",", ".", 1, -1, CompareMethod.Binary);
+                string cnvv = Strings.Replace(Conversions.ToString(salidaefectivo), ",", ".", 1, -1, CompareMethod.Binary);
                 int cnxx = cnrr.GrabacionBD(cnss + cnvv + ")");
-            }
-            if (iva4 > 0)
-            {
-                Utilidades.ConexionBD cnyy = conexionTemporal;
-                string cnzz = "INSERT INTO TEMP_RESULTADO (TOTAL) VALUES (";
-                int codoo = cnyy.GrabacionBD(cnzz + Strings.Replace(Conversions.ToString(iva4), ",", ".", 1, -1, CompareMethod.Binary) + ")");
             }
             if (entradaefectivo > 0)
             {
+                Utilidades.ConexionBD cnyy = conexionTemporal;
+                string cnzz = "INSERT INTO TEMP_RESULTADO (TOTAL) VALUES (";
+                int codoo = cnyy.GrabacionBD(cnzz + Strings.Replace(Conversions.ToString(entradaefectivo), ",", ".", 1, -1, CompareMethod.Binary) + ")");
+            }
+            if (aperturacaja > 0)
+            {
                 Utilidades.ConexionBD conn = conexionTemporal;
                 string cooo = "INSERT INTO TEMP_RESULTADO (TOTALBRUTO) VALUES (";
-                string cosp = Strings.Replace(Conversions.ToString(entradaefectivo), ",", ".", 1, -1, CompareMethod.Binary);
+                string cosp = Strings.Replace(Conversions.ToString(aperturacaja), ",", ".", 1, -1, CompareMethod.Binary);
                 int cosq = conn.GrabacionBD(cooo + cosp + ")");
             }
             if (entregacliente > 0)
@@ -1105,11 +1105,11 @@ namespace Listados_Caja_Ventas_Tpv
                 // report reads these figures from those columns.
                 cosu.GrabacionBD(cosv + codsu + ")");
             }
-            if (salidaefectivo > 0)
+            if (cierrecaja > 0)
             {
                 Utilidades.ConexionBD cot = conexionTemporal;
                 string coop = "INSERT INTO TEMP_RESULTADO (TIPOIVA) VALUES (";
-                string cosr = Strings.Replace(Conversions.ToString(salidaefectivo), ",", ".", 1, -1, CompareMethod.Binary);
+                string cosr = Strings.Replace(Conversions.ToString(cierrecaja), ",", ".", 1, -1, CompareMethod.Binary);
                 cot.GrabacionBD(coop + cosr + ")");
             }
             Utilidades.ConexionBD cotot = conexionTemporal;

@@ -1045,79 +1045,54 @@ namespace Listados_Caja_Ventas_Tpv
             // UPDATEs that turn NULL amounts into 0, because those statements act on the table,
             // not on the in-memory rows.
             ad_SQL.Update(dSTARTotal);
-            double total = 0;
             // Till total = cash-in + opening - closing + customer payments - change - cash-out.
             // Then discounts and interest are taken off. Example: 100 + 50 - 30 + 1250 - 20 - 40 =
             // 1310, then 1310 - 10 - 5 = 1295.
-            total = entradaefectivo + aperturacaja - cierrecaja + entregacliente - vueltacliente - salidaefectivo;
+            double total = entradaefectivo + aperturacaja - cierrecaja + entregacliente - vueltacliente - salidaefectivo;
             total = total - descuentos - intereses;
             // Each figure is written only when it is above 0, and each INSERT makes a separate
             // TEMP_RESULTADO row that has only that one column set. A zero or negative figure
             // leaves no row.
             if (descuentos > 0)
             {
-                Utilidades.ConexionBD cnaa = conexionTemporal;
-                string cnbb = "INSERT INTO TEMP_RESULTADO (DESCUENTOS) VALUES (";
                 // Conversions.ToString follows the current culture. A comma decimal separator is
                 // swapped for a dot so the number works as a SQL literal: 12,5 becomes 12.5.
-                string cncc = Strings.Replace(Conversions.ToString(descuentos), ",", ".", 1, -1, CompareMethod.Binary);
-                int cnii = cnaa.GrabacionBD(cnbb + cncc + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (DESCUENTOS) VALUES (" + Strings.Replace(Conversions.ToString(descuentos), ",", ".") + ")");
             }
             if (intereses > 0)
             {
-                Utilidades.ConexionBD cnjj = conexionTemporal;
-                string cnkk = "INSERT INTO TEMP_RESULTADO (INTERES) VALUES (";
-                int cnqq = cnjj.GrabacionBD(cnkk + Strings.Replace(Conversions.ToString(intereses), ",", ".", 1, -1, CompareMethod.Binary) + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (INTERES) VALUES (" + Strings.Replace(Conversions.ToString(intereses), ",", ".") + ")");
             }
             if (vueltacliente > 0)
             {
-                Utilidades.ConexionBD cov = conexionTemporal;
-                string cos = "INSERT INTO TEMP_RESULTADO (CASCARILLA) VALUES (";
-                string codpu = Strings.Replace(Conversions.ToString(vueltacliente), ",", ".", 1, -1, CompareMethod.Binary);
-                int codw = cov.GrabacionBD(cos + codpu + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (CASCARILLA) VALUES (" + Strings.Replace(Conversions.ToString(vueltacliente), ",", ".") + ")");
             }
             if (salidaefectivo > 0)
             {
-                Utilidades.ConexionBD cnrr = conexionTemporal;
-                string cnss = "INSERT INTO TEMP_RESULTADO (NETO) VALUES (";
-                string cnvv = Strings.Replace(Conversions.ToString(salidaefectivo), ",", ".", 1, -1, CompareMethod.Binary);
-                int cnxx = cnrr.GrabacionBD(cnss + cnvv + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (NETO) VALUES (" + Strings.Replace(Conversions.ToString(salidaefectivo), ",", ".") + ")");
             }
             if (entradaefectivo > 0)
             {
-                Utilidades.ConexionBD cnyy = conexionTemporal;
-                string cnzz = "INSERT INTO TEMP_RESULTADO (TOTAL) VALUES (";
-                int codoo = cnyy.GrabacionBD(cnzz + Strings.Replace(Conversions.ToString(entradaefectivo), ",", ".", 1, -1, CompareMethod.Binary) + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (TOTAL) VALUES (" + Strings.Replace(Conversions.ToString(entradaefectivo), ",", ".") + ")");
             }
             if (aperturacaja > 0)
             {
-                Utilidades.ConexionBD conn = conexionTemporal;
-                string cooo = "INSERT INTO TEMP_RESULTADO (TOTALBRUTO) VALUES (";
-                string cosp = Strings.Replace(Conversions.ToString(aperturacaja), ",", ".", 1, -1, CompareMethod.Binary);
-                int cosq = conn.GrabacionBD(cooo + cosp + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (TOTALBRUTO) VALUES (" + Strings.Replace(Conversions.ToString(aperturacaja), ",", ".") + ")");
             }
             if (entregacliente > 0)
             {
-                Utilidades.ConexionBD cosu = conexionTemporal;
-                string cosv = "INSERT INTO TEMP_RESULTADO (CUOTA) VALUES (";
-                string codsu = Strings.Replace(Conversions.ToString(entregacliente), ",", ".", 1, -1, CompareMethod.Binary);
                 // customer payments are stored in CUOTA and the closing amount in TIPOIVA. The
                 // report reads these figures from those columns.
-                cosu.GrabacionBD(cosv + codsu + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (CUOTA) VALUES (" + Strings.Replace(Conversions.ToString(entregacliente), ",", ".") + ")");
             }
             if (cierrecaja > 0)
             {
-                Utilidades.ConexionBD cot = conexionTemporal;
-                string coop = "INSERT INTO TEMP_RESULTADO (TIPOIVA) VALUES (";
-                string cosr = Strings.Replace(Conversions.ToString(cierrecaja), ",", ".", 1, -1, CompareMethod.Binary);
-                cot.GrabacionBD(coop + cosr + ")");
+                conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (TIPOIVA) VALUES (" + Strings.Replace(Conversions.ToString(cierrecaja), ",", ".") + ")");
             }
-            Utilidades.ConexionBD cotot = conexionTemporal;
             // This UPDATE has no WHERE clause, so TOTALCAJA is set on every TEMP_RESULTADO row,
             // including rows left from before this run. When no INSERT ran and the table is empty,
             // the total is not stored anywhere.
-            string costot = "UPDATE TEMP_RESULTADO SET TOTALCAJA = " + Strings.Replace(Conversions.ToString(total), ",", ".", 1, -1, CompareMethod.Binary);
-            int codtot = cotot.GrabacionBD(costot);
+            conexionTemporal.GrabacionBD("UPDATE TEMP_RESULTADO SET TOTALCAJA = " + Strings.Replace(Conversions.ToString(total), ",", "."));
             // The till selection text sqlcaja is checked for markers. "[TODAS]", a bracket or "*"
             // adds a DTOPP row saying every till is included.
             bool todasCajas = sqlcaja.Contains("[TODAS]") | sqlcaja.Contains("[");

@@ -293,13 +293,13 @@ namespace Listados_Caja_Ventas_Tpv
                 string descripcion = "";
                 // IDCAJA and CTIMESTAMP are converted to long. A NULL in either column stops the
                 // report with a conversion exception.
-                long codcaja = Conversions.ToLong(tReader["IDCAJA"]);
+                long idcaja = Conversions.ToLong(tReader["IDCAJA"]);
                 long ctimestamp = Conversions.ToLong(tReader["CTIMESTAMP"]);
                 // ObtenerFormaPago returns the key used as articulo, and through ref it fills
                 // descripcion, the label for a new row. descripcion starts empty for each payment,
                 // so a method with no description gets a blank label.
-                string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
-                DataRow[] filterresult = dSTARTotal.Select("articulo='" + formademe + "'");
+                string formapago = FuncionesListados.ObtenerFormaPago(conexion, idcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
+                DataRow[] filterresult = dSTARTotal.Select("articulo='" + formapago + "'");
                 if (filterresult.Count() == 1)
                 {
                     DataRow nRow = filterresult[0];
@@ -318,7 +318,7 @@ namespace Listados_Caja_Ventas_Tpv
                     nRow["fecha"] = espacio;
                     nRow["FECHAINICIAL"] = StartDay;
                     nRow["FECHAFINAL"] = EndDay;
-                    nRow["articulo"] = formademe;
+                    nRow["articulo"] = formapago;
                     nRow["grupo"] = descripcion;
                     nRow["importe2"] = tReader["TOTALAENTREGADO"];
                     nRow["grupo2"] = "Subtotal Facturas";
@@ -389,10 +389,10 @@ namespace Listados_Caja_Ventas_Tpv
             while (tReader.Read())
             {
                 string descripcion = "";
-                long codcaja = Conversions.ToLong(tReader["IDCAJA"]);
+                long idcaja = Conversions.ToLong(tReader["IDCAJA"]);
                 long ctimestamp = Conversions.ToLong(tReader["CTIMESTAMP"]);
-                string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
-                DataRow[] filterresult = dSTARTotal.Select("articulo='" + formademe + "'");
+                string formapago = FuncionesListados.ObtenerFormaPago(conexion, idcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
+                DataRow[] filterresult = dSTARTotal.Select("articulo='" + formapago + "'");
                 if (filterresult.Count() == 1)
                 {
                     DataRow nRow = filterresult[0];
@@ -409,7 +409,7 @@ namespace Listados_Caja_Ventas_Tpv
                     nRow["fecha"] = espacio;
                     nRow["FECHAINICIAL"] = StartDay;
                     nRow["FECHAFINAL"] = EndDay;
-                    nRow["articulo"] = formademe;
+                    nRow["articulo"] = formapago;
                     nRow["grupo"] = descripcion;
                     nRow["importe2"] = tReader["TOTALAENTREGADO"];
                     nRow["grupo2"] = "Subtotal Facturas";
@@ -516,13 +516,13 @@ namespace Listados_Caja_Ventas_Tpv
                 while (tReader.Read())
                 {
                     string descripcion = "";
-                    long codcaja = Conversions.ToLong(tReader["IDCAJA"]);
+                    long idcaja = Conversions.ToLong(tReader["IDCAJA"]);
                     long ctimestamp = Conversions.ToLong(tReader["CTIMESTAMP"]);
                     // CODIGOPERACION is kept as an object and converted to string only for the
                     // lookup. A NULL code reaches ObtenerFormaPago as an empty string.
                     object codigoperacion = tReader["CODIGOPERACION"];
-                    string formademe = FuncionesListados.ObtenerFormaPago(conexion, codcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(codigoperacion), "", codigoperacion)), ref descripcion);
-                    DataRow[] filterresult = dSTARTotal.Select("articulo='" + formademe + "'");
+                    string formapago = FuncionesListados.ObtenerFormaPago(conexion, idcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(codigoperacion), "", codigoperacion)), ref descripcion);
+                    DataRow[] filterresult = dSTARTotal.Select("articulo='" + formapago + "'");
                     if (filterresult.Count() == 1)
                     {
                         DataRow nRow = filterresult[0];
@@ -536,7 +536,7 @@ namespace Listados_Caja_Ventas_Tpv
                         nRow["fecha"] = espacio;
                         nRow["FECHAINICIAL"] = StartDay;
                         nRow["FECHAFINAL"] = EndDay;
-                        nRow["articulo"] = formademe;
+                        nRow["articulo"] = formapago;
                         nRow["grupo"] = descripcion;
                         nRow["importe2"] = tReader["TOTALAENTREGADO"];
                         nRow["grupo2"] = "Subtotal Facturas";

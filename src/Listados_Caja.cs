@@ -518,10 +518,8 @@ namespace Listados_Caja_Ventas_Tpv
                     string descripcion = "";
                     long idcaja = Conversions.ToLong(tReader["IDCAJA"]);
                     long ctimestamp = Conversions.ToLong(tReader["CTIMESTAMP"]);
-                    // CODIGOPERACION is kept as an object and converted to string only for the
-                    // lookup. A NULL code reaches ObtenerFormaPago as an empty string.
-                    object codigoperacion = tReader["CODIGOPERACION"];
-                    string formapago = FuncionesListados.ObtenerFormaPago(conexion, idcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(codigoperacion), "", codigoperacion)), ref descripcion);
+                    // A NULL code reaches ObtenerFormaPago as an empty string.
+                    string formapago = FuncionesListados.ObtenerFormaPago(conexion, idcaja, ctimestamp, Conversions.ToString(Interaction.IIf(Information.IsDBNull(tReader["CODIGOPERACION"]), "", tReader["CODIGOPERACION"])), ref descripcion);
                     DataRow[] filterresult = dSTARTotal.Select("articulo='" + formapago + "'");
                     if (filterresult.Count() == 1)
                     {

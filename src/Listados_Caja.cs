@@ -1005,7 +1005,7 @@ namespace Listados_Caja_Ventas_Tpv
             }
 
             // apertura y cierre cuando el listado es de un solo dia
-            if (DateTime.Compare(StartDay, EndDay) == 0)
+            if (StartDay == EndDay)
             {
                 sql = "SELECT SUM(CIERRECAJA.IMPORTE) AS TOTAL FROM CIERRECAJA CIERRECAJA WHERE CIERRECAJA.FECHA = CONVERT(DATETIME, '" + Strings.Format(StartDay, formatoFechaBD) + "', 103)";
                 if (codCaja > -1)
@@ -1098,12 +1098,12 @@ namespace Listados_Caja_Ventas_Tpv
             // The other markers, "]" and "*", add it here, only when the check above did not, so
             // the row is written once.
             bool variasCajas = sqlcaja.Contains("[TODAS]") | sqlcaja.Contains("]");
-            if (!todasCajas & (variasCajas | Operators.CompareString(sqlcaja, "*", false) == 0))
+            if (!todasCajas & (variasCajas | sqlcaja == "*"))
             {
                 conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (DTOPP) VALUES ('TODAS')");
             }
             // "*" also adds the label for the general report by tax rate.
-            if (Operators.CompareString(sqlcaja, "*", false) == 0)
+            if (sqlcaja == "*")
             {
                 conexionTemporal.GrabacionBD("INSERT INTO TEMP_RESULTADO (DTOPP) VALUES ('(*)GENERAL POR IVAS')");
             }
@@ -1116,7 +1116,7 @@ namespace Listados_Caja_Ventas_Tpv
             conexionTemporal.GrabacionBD("UPDATE TEMP_LISTADOCAJA SET IMPORTE4 = 0 WHERE IMPORTE4 IS NULL");
 
             // textos del listado en el idioma del usuario
-            if (Operators.CompareString(idioma, "ESPAÑOL", false) != 0)
+            if (idioma != "ESPAÑOL")
             {
                 // Each translation has its single quotes doubled before it goes into the SQL
                 // literal. Every UPDATE sets the label on all TEMP_RESULTADO rows.
@@ -1131,13 +1131,13 @@ namespace Listados_Caja_Ventas_Tpv
                 conexionTemporal.GrabacionBD("UPDATE TEMP_RESULTADO SET TEXTOHASTA = '" + Strings.Replace(FuncionesListados.Traducir(conexion, "Hasta"), "'", "''") + " " + EndDay.ToShortDateString() + "'");
                 // Till selections holding the special codes -2 to -7, or exactly -1, get no
                 // subtotal headings.
-                bool cajaEspecial = sqlcaja.Contains("-2") | Operators.CompareString(sqlcaja, "-1", false) == 0 | sqlcaja.Contains("-3") | sqlcaja.Contains("-4") | sqlcaja.Contains("-5");
+                bool cajaEspecial = sqlcaja.Contains("-2") | sqlcaja == "-1" | sqlcaja.Contains("-3") | sqlcaja.Contains("-4") | sqlcaja.Contains("-5");
                 if (!(cajaEspecial | sqlcaja.Contains("-6") | sqlcaja.Contains("-7")))
                 {
                     conexionTemporal.GrabacionBD("UPDATE TEMP_RESULTADO SET TEXTOGRUPO2 = '" + Strings.Replace(FuncionesListados.Traducir(conexion, "Subtotal Facturas"), "'", "''") + "'");
                     // The cash-in and cash-out headings are translated only when the selection
                     // covers all tills or several of them.
-                    if (sqlcaja.Contains("[TODAS]") | Operators.CompareString(sqlcaja, "*", false) == 0 | sqlcaja.Contains("]"))
+                    if (sqlcaja.Contains("[TODAS]") | sqlcaja == "*" | sqlcaja.Contains("]"))
                     {
                         conexionTemporal.GrabacionBD("UPDATE TEMP_RESULTADO SET TEXTOGRUPO3 = '" + Strings.Replace(FuncionesListados.Traducir(conexion, "Entradas Efectivo"), "'", "''") + "'");
                         conexionTemporal.GrabacionBD("UPDATE TEMP_RESULTADO SET TEXTOGRUPO4 = '" + Strings.Replace(FuncionesListados.Traducir(conexion, "Salida Efectivo"), "'", "''") + "'");
